@@ -78,10 +78,10 @@ namespace KeyLibrary
 			string name;
 			if(encodedName.EndsWith("$"))
             {
-				string king = encodedName.Substring(0, encodedName.Length - 1);
+				string base64Name = encodedName.Substring(0, encodedName.Length - 1);
 				try
 				{
-					name = Encoding.UTF8.GetString(Convert.FromBase64String(king));
+					name = Encoding.UTF8.GetString(Convert.FromBase64String(base64Name));
 				}
 				catch
 				{
@@ -189,8 +189,8 @@ namespace KeyLibrary
 			{
 				throw new ArgumentNullException("products");
 			}
-			List<Products> sproducts = products.ToList();
-			if(sproducts.Count == 0)
+			List<Products> productList = products.ToList();
+			if(productList.Count == 0)
             {
 				throw new ArgumentException("products cannot be empty", "products");
             }
@@ -201,7 +201,7 @@ namespace KeyLibrary
 			this.Name = name;
 			this.NumUsers = numUsers;
 			this.Expiration = expiration;
-			this.Products = new ReadOnlyCollection<Products>(sproducts);
+			this.Products = new ReadOnlyCollection<Products>(productList);
 			this.LicenseType = licenseType;
 
 			// compute our checksum
@@ -214,7 +214,7 @@ namespace KeyLibrary
 				expirationSeconds = (int)expiration.Value.Subtract(epoch).TotalSeconds;
             }
 			string expirationObfuscated = obfuscate(expirationSeconds, numericName);
-			int productsPart = sproducts.Select(p => 1 << ProductCodes.GetCode(p)).Aggregate((accum, val) => accum | val);
+			int productsPart = productList.Select(p => 1 << ProductCodes.GetCode(p)).Aggregate((accum, val) => accum | val);
 			int propertiesInt = productsPart * 100 + (int)licenseType;
 			int checksum = numericName + numericValue(numUsersObfuscated) + numericValue(expirationObfuscated) + propertiesInt;
 			string checksumObfuscated = obfuscate(checksum, 0);
