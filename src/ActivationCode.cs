@@ -45,7 +45,7 @@ namespace KeyLibrary
 			{
 				throw new BadCodeException("a valid payload consists of nine substrings delimited by periods", BadCodeException.Reasons.BadStructure);
 			}
-			if (pieces.Any((string v) => v == String.Empty))
+			if (pieces.Any(v => v == String.Empty))
 			{
 				throw new BadCodeException("one or more of the nine substrings is empty", BadCodeException.Reasons.BadStructure);
 			}
