@@ -7,7 +7,7 @@ using Xunit;
 namespace KeyLibrary.Tests
 {
 	/// <summary>
-	/// Tests of making (J4) and reading (J5) activation codes
+	/// Tests of making and reading activation codes
 	/// </summary>
 	public class ActivationCodeTests
 	{

@@ -6,7 +6,7 @@ using Xunit;
 namespace KeyLibrary.Tests
 {
 	/// <summary>
-	/// Tests of binding a view's command (J7)
+	/// Tests of binding a view's command
 	/// </summary>
 	public class DelegateCommandTests
 	{

@@ -5,7 +5,7 @@ using Xunit;
 namespace KeyLibrary.Tests
 {
 	/// <summary>
-	/// Tests of carrying a license file's outcome (J6)
+	/// Tests of carrying a license file's outcome
 	/// </summary>
 	public class LicenseFileResultTests
 	{

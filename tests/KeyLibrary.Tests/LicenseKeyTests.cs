@@ -8,7 +8,7 @@ using Xunit;
 namespace KeyLibrary.Tests
 {
 	/// <summary>
-	/// Tests of making (J1), reading (J2) and asking (J3) license keys
+	/// Tests of making and reading license keys, and of what a key allows
 	/// </summary>
 	public class LicenseKeyTests
 	{
